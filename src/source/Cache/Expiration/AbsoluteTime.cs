@@ -1,0 +1,25 @@
+using System;
+
+
+namespace Aldavo.Cache.Expiration
+{
+    public class AbsoluteTime : ICacheItemExpiration
+    {
+        DateTime m_expirationTime = DateTime.MinValue;
+
+        public AbsoluteTime(DateTime expirationTime)
+        {
+            m_expirationTime = expirationTime;
+        }
+
+        #region ICacheItemExpiration Members
+
+        public bool HasExpired()
+        {
+            if (DateTime.Now > this.m_expirationTime == true)
+                return true;
+            return false;
+        }
+        #endregion
+    }
+}

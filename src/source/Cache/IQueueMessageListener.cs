@@ -1,0 +1,7 @@
+namespace Aldavo.Cache
+{
+    public interface IQueueMessageListener
+    {
+        void HandleQueueMessage(object objMessage);
+    }
+}

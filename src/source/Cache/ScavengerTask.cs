@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using Aldavo.Cache.Scavenge;
+
+namespace Aldavo.Cache
+{
+    public class ScavengerTask
+    {
+        Cache m_cache;
+        IScavengerAlgorithm m_algorithm;
+
+        public ScavengerTask(Cache cache, IScavengerAlgorithm algorithm)
+        {
+            m_cache = cache;
+            m_algorithm = algorithm;
+        }
+
+        private void RemoveItems(Dictionary<string, CacheItem> items)
+        {
+            CacheItem scavengedItem, currentItem;
+            foreach (KeyValuePair<string, CacheItem> kvp in items)
+            {
+                scavengedItem = kvp.Value;
+                currentItem = m_cache.CacheData[kvp.Key];
+                if (scavengedItem.LastAccessedTime == currentItem.LastAccessedTime)
+                {
+                    kvp.Value.FireRemovedCallback(ECacheItemRemovedReason.Scavenged);
+                    m_cache.Remove(kvp.Key);
+                }
+            }
+        }
+
+        public void DoScavenging()
+        {
+            Dictionary<string, CacheItem> itemsToBeRemoved = m_algorithm.GetItemsToBeRemoved();
+            RemoveItems(itemsToBeRemoved);
+        }
+    }
+}
