@@ -19,7 +19,7 @@ namespace Aldavo.Cache
             {
                 if (true == kvp.Value.HasExpired())
                 {
-                    kvp.Value.FireRemovedCallback(ECacheItemRemovedReason.Scavenged);
+                    kvp.Value.FireRemovedCallback(ECacheItemRemovedReason.Expired);
                     m_cache.Remove(kvp.Key);
                 }
             }

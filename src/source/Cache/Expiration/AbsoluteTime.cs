@@ -3,6 +3,7 @@ using System;
 
 namespace Aldavo.Cache.Expiration
 {
+    [Serializable]
     public class AbsoluteTime : ICacheItemExpiration
     {
         DateTime m_expirationTime = DateTime.MinValue;
