@@ -13,7 +13,9 @@ namespace Aldavo.Cache
 
         public void DoExpirations()
         {
-            Dictionary<string, CacheItem> items = new Dictionary<string, CacheItem>(m_cache.CacheData);
+            Dictionary<string, CacheItem> items;
+            lock (Cache.locker)
+                items = new Dictionary<string, CacheItem>(m_cache.CacheData);
             // Loop through all cache items. Send a notification if cacheitem has expired and then remove the item.
             foreach (KeyValuePair<string, CacheItem> kvp in items)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Threading;
 using Aldavo.Cache.Expiration;
 using Xunit;
@@ -55,6 +56,7 @@ namespace Aldavo.Cache.Tests
             foreach (CacheManager manager in m_managers)
                 manager.CacheRunDown();
             File.Delete(m_path);
+            File.Delete(m_path + ".tmp");
         }
 
         [Fact]
@@ -85,6 +87,24 @@ namespace Aldavo.Cache.Tests
             manager.Remove("a");
             Assert.Null(manager.Get("a"));
             Assert.Equal(1, manager.CacheSize);
+        }
+
+        [Fact]
+        public void GetWhileAnotherThreadAddsAndRemovesTheItem()
+        {
+            CacheManager manager = Create("k");
+            Thread writer = new Thread(() =>
+            {
+                for (int n = 0; n < 200000; n++)
+                {
+                    manager.Add("a", n);
+                    manager.Remove("a");
+                }
+            });
+            writer.Start();
+            while (writer.IsAlive)
+                manager.Get("a");
+            writer.Join();
         }
 
         [Fact]
@@ -161,6 +181,42 @@ namespace Aldavo.Cache.Tests
             Assert.Equal(1, one.Get("a"));
             Assert.Equal(1, two.CacheSize);
             Assert.Equal(2, two.Get("b"));
+        }
+
+        [Fact]
+        public void AFileThatCantBeReadIsNotWrittenOver()
+        {
+            CacheManager manager = Create("k");
+            File.WriteAllText(m_path, "not an archive");
+            Assert.Throws<SerializationException>(() => Create("k"));
+
+            manager.Add("a", 1);
+            Assert.Throws<SerializationException>(() => manager.Flush());
+            Assert.Equal("not an archive", File.ReadAllText(m_path));
+        }
+
+        [Fact]
+        public void AFailedFlushLeavesTheFileAndTheItemsAsTheyWere()
+        {
+            CacheManager one = Create("one");
+            one.Add("a", 1);
+            one.Flush();
+
+            CacheManager two = Create("two");
+            two.Add("b", new MemoryStream());
+            Assert.Throws<SerializationException>(() => two.Flush());
+            Assert.Equal(1, two.CacheSize);
+            one.StartCache();
+            Assert.Equal(1, one.Get("a"));
+        }
+
+        [Fact]
+        public void AFileHoldingATypeOutsideTheCoreTheCacheAndTheProgramIsRefused()
+        {
+            CacheManager manager = Create("k");
+            manager.Add("a", new LinkedList<int>());
+            manager.Flush();
+            Assert.Throws<SerializationException>(() => Create("k"));
         }
 
         [Fact]

@@ -24,7 +24,9 @@ namespace Aldavo.Cache.Scavenge
         /// <returns></returns>
         public override Dictionary<string, CacheItem> GetItemsToBeRemoved()
         {
-            ArrayList sortedList = new ArrayList(m_cache.CacheData);
+            ArrayList sortedList;
+            lock (Cache.locker)
+                sortedList = new ArrayList(m_cache.CacheData);
             Dictionary<string, CacheItem> itemsToBeRemoved = new Dictionary<string, CacheItem>();
 
             sortedList.Sort(new AccessTimeComparer());

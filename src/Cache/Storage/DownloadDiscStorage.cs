@@ -28,6 +28,7 @@ namespace Aldavo.Cache.Storage
             FileStream stream = null;
             
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ArchieveBinder();
             try
             {
                 stream = new FileStream(m_FilePath, FileMode.Open);                
@@ -39,7 +40,8 @@ namespace Aldavo.Cache.Storage
             }
             catch (Exception)
             {
-                // Some disk error occured.
+                // Some disk error occured: the archieves can't be read, so none may be written over.
+                throw;
             }
             finally
             {
@@ -88,13 +90,17 @@ namespace Aldavo.Cache.Storage
 
             try
             {
-                stream = new FileStream(m_FilePath, FileMode.Create);
+                // Write a copy first, so that a failed write leaves the data file as it was.
+                stream = new FileStream(m_FilePath + ".tmp", FileMode.Create);
                 formatter.Serialize(stream, m_archieve);
+                stream.Close();
+                File.Move(m_FilePath + ".tmp", m_FilePath, true);
                 m_data = new Dictionary<string, CacheItem>();
             }
             catch (Exception)
             {
-                // Will be shutting down the system.
+                // Nothing was written over: the caller is told.
+                throw;
             }
             finally
             {

@@ -6,7 +6,7 @@ namespace Aldavo.Cache
 {
     public class Cache : ICacheOperation
     {
-        private readonly static object locker = new object();
+        internal readonly static object locker = new object();
 
         private IStorage m_storage;
         
@@ -100,14 +100,17 @@ namespace Aldavo.Cache
         {
             long nLastAccessedTime = 0;
             CacheItem item = null;
-            if (m_cacheData.ContainsKey(key))
+            lock (locker)
             {
-                nLastAccessedTime = DateTime.Now.ToFileTimeUtc();                
+                if (m_cacheData.ContainsKey(key))
+                {
+                    nLastAccessedTime = DateTime.Now.ToFileTimeUtc();                
 
-                m_cacheData[key].LastAccessedTime = nLastAccessedTime;
-                m_storage.LoadedData[key].LastAccessedTime = nLastAccessedTime;
+                    m_cacheData[key].LastAccessedTime = nLastAccessedTime;
+                    m_storage.LoadedData[key].LastAccessedTime = nLastAccessedTime;
 
-                item = m_storage.LoadedData[key];
+                    item = m_storage.LoadedData[key];
+                }
             }
 
             return item;

@@ -27,7 +27,8 @@ namespace Aldavo.Cache
             if (true == m_queueClosed)
                 return;
 
-            m_queue.Enqueue(objMessage);
+            lock (this)
+                m_queue.Enqueue(objMessage);
             // Signal that there are items on the queue
             try
             {
@@ -58,10 +59,13 @@ namespace Aldavo.Cache
                     // handle the queue
                     T currItem;
 
-                    if (m_queue.Count > 0)
-                        currItem = m_queue.Dequeue();
-                    else
-                        currItem = null;
+                    lock (this)
+                    {
+                        if (m_queue.Count > 0)
+                            currItem = m_queue.Dequeue();
+                        else
+                            currItem = null;
+                    }
 
                     if (null != currItem)
                     {
@@ -76,7 +80,8 @@ namespace Aldavo.Cache
                     else
                     {   // No messages in the queue.  Wait for more messages to come in.                        
                         lock (this)
-                            m_queuedItemEvent.Reset();
+                            if (0 == m_queue.Count)
+                                m_queuedItemEvent.Reset();
 
                         m_queuedItemEvent.WaitOne();                        
                     }

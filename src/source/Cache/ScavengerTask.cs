@@ -20,8 +20,9 @@ namespace Aldavo.Cache
             foreach (KeyValuePair<string, CacheItem> kvp in items)
             {
                 scavengedItem = kvp.Value;
-                currentItem = m_cache.CacheData[kvp.Key];
-                if (scavengedItem.LastAccessedTime == currentItem.LastAccessedTime)
+                lock (Cache.locker)
+                    m_cache.CacheData.TryGetValue(kvp.Key, out currentItem);
+                if (null != currentItem && scavengedItem.LastAccessedTime == currentItem.LastAccessedTime)
                 {
                     kvp.Value.FireRemovedCallback(ECacheItemRemovedReason.Scavenged);
                     m_cache.Remove(kvp.Key);
