@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using Aldavo.Cache.Expiration;
 using Xunit;
@@ -211,11 +212,14 @@ namespace Aldavo.Cache.Tests
         }
 
         [Fact]
-        public void AFileHoldingATypeOutsideTheCoreTheCacheAndTheProgramIsRefused()
+        public void ATypeOutsideTheCoreTheCacheAndTheProgramIsNeitherKeptNorBroughtBack()
         {
             CacheManager manager = Create("k");
             manager.Add("a", new LinkedList<int>());
-            manager.Flush();
+            Assert.Throws<SerializationException>(() => manager.Flush());
+
+            using (FileStream stream = File.Create(m_path))
+                new BinaryFormatter().Serialize(stream, new LinkedList<int>());
             Assert.Throws<SerializationException>(() => Create("k"));
         }
 

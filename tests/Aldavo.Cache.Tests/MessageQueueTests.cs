@@ -11,7 +11,7 @@ namespace Aldavo.Cache.Tests
     {
         int m_handled;
 
-        public void HandleQueueMessage(object objMessage)
+        void IQueueMessageListener.HandleQueueMessage(object objMessage)
         {
             Interlocked.Increment(ref m_handled);
         }

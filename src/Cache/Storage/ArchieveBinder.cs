@@ -5,8 +5,8 @@ using System.Runtime.Serialization;
 namespace Aldavo.Cache.Storage
 {
     /// <summary>
-    /// Lets the data file bring back only the types of the framework's core library,
-    /// of the cache and of the program itself. Any other type in the file is refused.
+    /// Lets the data file keep and bring back only the types of the framework's core
+    /// library, of the cache and of the program itself. Any other type is refused.
     /// </summary>
     public class ArchieveBinder : SerializationBinder
     {
@@ -14,9 +14,22 @@ namespace Aldavo.Cache.Storage
         {
             Type type = Type.GetType(typeName + ", " + assemblyName);
 
-            if (null == type || (type.Assembly != typeof(object).Assembly && type.Assembly != typeof(CacheItem).Assembly && type.Assembly != Assembly.GetEntryAssembly()))
+            if (null == type || false == IsLoaded(type))
                 throw (new SerializationException("The data file holds a type the cache does not load: " + typeName));
             return type;
+        }
+
+        public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
+        {
+            if (false == IsLoaded(serializedType))
+                throw (new SerializationException("The cache does not keep a type it can't load: " + serializedType.FullName));
+            assemblyName = null;
+            typeName = null;
+        }
+
+        private static bool IsLoaded(Type type)
+        {
+            return type.Assembly == typeof(object).Assembly || type.Assembly == typeof(CacheItem).Assembly || type.Assembly == Assembly.GetEntryAssembly();
         }
     }
 }

@@ -86,6 +86,7 @@ namespace Aldavo.Cache.Storage
                 m_archieve.Add(this.m_archieveKey, m_data);
                 
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ArchieveBinder();
             FileStream stream = null;
 
             try
