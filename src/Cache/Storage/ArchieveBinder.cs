@@ -14,20 +14,20 @@ namespace Aldavo.Cache.Storage
         {
             Type type = Type.GetType(typeName + ", " + assemblyName);
 
-            if (null == type || false == IsLoaded(type))
+            if (null == type || false == IsArchievable(type))
                 throw (new SerializationException("The data file holds a type the cache does not load: " + typeName));
             return type;
         }
 
         public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
         {
-            if (false == IsLoaded(serializedType))
+            if (false == IsArchievable(serializedType))
                 throw (new SerializationException("The cache does not keep a type it can't load: " + serializedType.FullName));
             assemblyName = null;
             typeName = null;
         }
 
-        private static bool IsLoaded(Type type)
+        private static bool IsArchievable(Type type)
         {
             return type.Assembly == typeof(object).Assembly || type.Assembly == typeof(CacheItem).Assembly || type.Assembly == Assembly.GetEntryAssembly();
         }

@@ -31,7 +31,7 @@ namespace Aldavo.Cache.Storage
             formatter.Binder = new ArchieveBinder();
             try
             {
-                stream = new FileStream(m_FilePath, FileMode.Open);                
+                stream = new FileStream(m_FilePath, FileMode.Open, FileAccess.Read);                
                 m_archieve = (Dictionary<string, Dictionary<string, CacheItem>>)formatter.Deserialize(stream);
             }
             catch (FileNotFoundException)
