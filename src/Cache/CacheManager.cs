@@ -7,13 +7,13 @@ namespace Aldavo.Cache
     public class CacheManager
     {
         internal Cache m_cache;        
-        BackgroundScheduler m_sceduler;
+        BackgroundScheduler m_scheduler;
         ExpirationPollTimer m_timer;
 
-        public CacheManager( Cache cache, BackgroundScheduler sceduler, ExpirationPollTimer timer)
+        public CacheManager( Cache cache, BackgroundScheduler scheduler, ExpirationPollTimer timer)
         {
             m_cache = cache;            
-            m_sceduler = sceduler;
+            m_scheduler = scheduler;
             m_timer = timer;
         }
 
@@ -25,12 +25,12 @@ namespace Aldavo.Cache
         public void CacheRunDown()
         {
             m_timer.StopPolling();
-            m_sceduler.CloseSceduler();
+            m_scheduler.CloseSceduler();
         }
 
         public void StartCache()
         {
-            m_cache.Initialize(m_sceduler);
+            m_cache.Initialize(m_scheduler);
         }
 
         public void Add(string key, object data)

@@ -19,9 +19,9 @@ namespace Aldavo.Cache
             ExpirationPollTimer theExpirationPollTimer = new ExpirationPollTimer();
             ExpirationTask theExpTask = CacheManagerFactory.CreateExpirationTask(theCache);
             IScavengerAlgorithm theAlgorithm = new AccessTimeScavenger(theCache, settings.CacheScavengingTarget);
-            ScavengerTask theSvgTask = new ScavengerTask(theCache, theAlgorithm);
+            ScavengerTask theScavengerTask = new ScavengerTask(theCache, theAlgorithm);
 
-            BackgroundScheduler sched = new BackgroundScheduler(theExpTask, theSvgTask);
+            BackgroundScheduler sched = new BackgroundScheduler(theExpTask, theScavengerTask);
             
             theCache.Initialize(sched);
 
